@@ -550,7 +550,8 @@ namespace RapMan
         private void RapMan_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Closing the main form ends the whole application, including any other open windows.
-            Application.Exit();
+            // Mono raises this event again from Application.Exit, which must not call it again.
+            if (e.CloseReason != CloseReason.ApplicationExitCall) Application.Exit();
         }
 
         private void RapMan_Resize(object sender, EventArgs e)
