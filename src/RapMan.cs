@@ -819,9 +819,6 @@ namespace RapMan
 
             foreach (ListViewItem li in lstFiles.CheckedItems)
             {
-                filename = li.SubItems[9].Text;
-                imdbURL = li.SubItems[10].Text;
-
                 workingFilename = li.SubItems[1].Text;
                 // The group key is the name before ".part", with underscores turned into spaces.
                 // For example, "My_Movie.part1.rar" and "My_Movie.part2.rar" both give "My Movie".
@@ -855,6 +852,10 @@ namespace RapMan
                     totalSize += double.Parse(li.SubItems[5].Text);
                     sb.Append(String.Format("http://rapidshare.com/files/{0}/{1}{2}", li.Text, li.SubItems[1].Text, Environment.NewLine));                    
                 }
+                // The IMDB values are read after a finished group is written, so each group is
+                // written with its own rows' values.
+                filename = li.SubItems[9].Text;
+                imdbURL = li.SubItems[10].Text;
                 lastFilename = workingFilename;
 
                 statusProgress.PerformStep();
