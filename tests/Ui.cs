@@ -23,11 +23,11 @@ namespace RapMan.Tests
             Exception error = null;
             string template = Program.strExportTemplate;
             bool html = Program.isHTML;
+            Queue<Action<Form>> queue = new Queue<Action<Form>>(answers);
             Thread thread = new Thread(() =>
             {
                 Program.IsLoggedIn = false;
                 RapMan main = new RapMan();
-                Queue<Action<Form>> queue = new Queue<Action<Form>>(answers);
                 System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
                 timer.Tick += (s, e) =>
                 {
@@ -46,6 +46,7 @@ namespace RapMan.Tests
                 timer.Start();
                 Application.Run(main);
             });
+            thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
             thread.Start();
             bool ended = thread.Join(60000);
@@ -53,6 +54,7 @@ namespace RapMan.Tests
             Program.isHTML = html;
             Assert.True(ended, "the program did not end");
             if (error != null) throw new Exception("failed in the program's thread", error);
+            Assert.True(queue.Count == 0, "a dialog that was to open did not");
         }
 
         static void Catch(Action action, ref Exception error)
