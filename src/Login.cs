@@ -92,7 +92,7 @@ namespace RapMan
             try
             {
                 Program.CurrentSession = RapidTools.Login(txtLogin.Text, txtPassword.Text);
-                // RapMan_Load reads the list as soon as the login loop ends.
+                // RapMan_Shown reads the list as soon as the login loop ends.
                 RapidTools.Refresh();
             }
             catch (Exception ex)

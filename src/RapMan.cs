@@ -505,7 +505,7 @@ namespace RapMan
             this.Name = "RapMan";
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "RapMan v0.1 Build (M0)";
-            this.Shown += new System.EventHandler(this.RapMan_Load);
+            this.Shown += new System.EventHandler(this.RapMan_Shown);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.RapMan_FormClosing);
             this.Resize += new System.EventHandler(this.RapMan_Resize);
             this.tabControl1.ResumeLayout(false);
@@ -526,7 +526,7 @@ namespace RapMan
 		}
         #endregion
 
-        private void RapMan_Load(object sender, System.EventArgs e)
+        private void RapMan_Shown(object sender, System.EventArgs e)
         {
             // The form is shown and laid out before the modal login, so the login dialog has a
             // visible owner. This runs on Shown: Mono maps no window before Load has returned.
