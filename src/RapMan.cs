@@ -809,7 +809,6 @@ namespace RapMan
             StringBuilder sb = new StringBuilder();
             StringBuilder sbOutput = new StringBuilder();
             string imdbURL = String.Empty;
-            string filename = String.Empty;
 
             // Progress counts checked items, one step each.
             statusProgress.Maximum = lstFiles.CheckedItems.Count;
@@ -833,7 +832,7 @@ namespace RapMan
                     // out, and the buffers restart with the current item.
                     if (workingFilename != lastFilename)
                     {
-                        string formattedurls = FormatOutput(lastFilename.Replace("_", " "), sb.ToString(), totalSize, filename, imdbURL);
+                        string formattedurls = FormatOutput(lastFilename.Replace("_", " "), sb.ToString(), totalSize, imdbTitle, imdbURL);
                         sbOutput.Append(formattedurls + Environment.NewLine);
                         sb.Remove(0, sb.Length);
                         // Column 5 holds the size in KB as text. double.Parse throws if it is not
@@ -854,7 +853,7 @@ namespace RapMan
                 }
                 // The IMDB values are read after a finished group is written, so each group is
                 // written with its own rows' values.
-                filename = li.SubItems[9].Text;
+                imdbTitle = li.SubItems[9].Text;
                 imdbURL = li.SubItems[10].Text;
                 lastFilename = workingFilename;
 
@@ -865,7 +864,7 @@ namespace RapMan
             statusLabel.Text = "Ready";
 
             // The last group is never ended inside the loop, so it is written out here.
-            sbOutput.Append(FormatOutput(workingFilename.Replace("_", " "), sb.ToString(), totalSize, filename, imdbURL) + Environment.NewLine);
+            sbOutput.Append(FormatOutput(workingFilename.Replace("_", " "), sb.ToString(), totalSize, imdbTitle, imdbURL) + Environment.NewLine);
 
             SaveFileDialog sfd = new SaveFileDialog();
             if (Program.isHTML)
