@@ -832,8 +832,7 @@ namespace RapMan
                     // out, and the buffers restart with the current item.
                     if (workingFilename != lastFilename)
                     {
-                        string formattedurls = FormatOutput(lastFilename.Replace("_", " "), sb.ToString(), totalSize, imdbTitle, imdbURL);
-                        sbOutput.Append(formattedurls + Environment.NewLine);
+                        sbOutput.Append(FormatOutput(lastFilename.Replace("_", " "), sb.ToString(), totalSize, imdbTitle, imdbURL) + Environment.NewLine);
                         sb.Remove(0, sb.Length);
                         // Column 5 holds the size in KB as text. double.Parse throws if it is not
                         // a number.
