@@ -799,7 +799,7 @@ namespace RapMan
             string lastFilename = String.Empty;
             string workingFilename = String.Empty;
             string imdbTitle = String.Empty;
-            double totalSize = 0.0f;
+            double totalSize = 0.0;
 
             // sort the list
             lvwColumnSorter.SortColumn = 1;
@@ -894,10 +894,10 @@ namespace RapMan
             int i;
             for (i = 0; i < 2; ++i)
             {
-                if (size < 1024.0f)
+                if (size < 1024.0)
                     break;
 
-                size /= 1024.0f;
+                size /= 1024.0;
             }
 
             string outp = Program.strExportTemplate;
